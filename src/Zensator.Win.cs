@@ -337,3 +337,27 @@ namespace Zensator
         public Text LoadingPercent;
     }
 }
+
+namespace Zensator
+{
+    /// <summary>
+    /// Closes windows: hides them, or destroys them.
+    /// </summary>
+    public class JWindowManager : JSingleton<JWindowManager>
+    {
+        public void CloseWindow(JWindow_base window, bool destroy)
+        {
+            if (destroy)
+                Destroy(window.gameObject);
+            else
+                window.gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// Base of the items that JWindow_base's list calls add, find and remove.
+    /// </summary>
+    public class JListItem_base : JObject
+    {
+    }
+}

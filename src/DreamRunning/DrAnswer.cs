@@ -49,7 +49,7 @@ namespace Zensator.DreamRunning
 
         public void Update()
         {
-            if (transform.position.x < transform.position.x - Offset)
+            if (transform.position.x < Root.Setting.StartingPoint.transform.position.x - Offset)
             {
                 Destroy(gameObject);
                 return;

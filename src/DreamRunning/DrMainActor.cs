@@ -79,17 +79,6 @@ namespace Zensator.DreamRunning
                     pos.z = _maxRightRange;
                 transform.position = pos;
             }
-
-            if (Input.GetKeyDown(KeyCode.Space) && !_isInvincibility)
-            {
-                if (DrRoot.Instance.Scene_MainGame.StageInfo.CandyItemCount > 0)
-                {
-                    // The count is checked above zero first, so the Max guard only keeps it from
-                    // going negative.
-                    DrRoot.Instance.Scene_MainGame.StageInfo.CandyItemCount = Mathf.Max(0, --DrRoot.Instance.Scene_MainGame.StageInfo.CandyItemCount);
-                    StartCoroutine(UseCandyItem());
-                }
-            }
         }
 
         /// <summary>
@@ -127,6 +116,16 @@ namespace Zensator.DreamRunning
                     if (pos.z < _maxRightRange)
                         pos.z = _maxRightRange;
                     transform.position = pos;
+                }
+            }
+            if (Input.GetKeyDown(KeyCode.Space) && !_isInvincibility)
+            {
+                if (DrRoot.Instance.Scene_MainGame.StageInfo.CandyItemCount > 0)
+                {
+                    // The count is checked above zero first, so the Max guard only keeps it from
+                    // going negative.
+                    DrRoot.Instance.Scene_MainGame.StageInfo.CandyItemCount = Mathf.Max(0, --DrRoot.Instance.Scene_MainGame.StageInfo.CandyItemCount);
+                    StartCoroutine(UseCandyItem());
                 }
             }
         }

@@ -63,6 +63,7 @@ namespace Zensator.DreamRunning
 
         public void Init()
         {
+            _tempQuizDatas.Clear();
             List<DrDataInfo_Quiz> quizes = new List<DrDataInfo_Quiz>();
             var datas = DrDataInfoManager.QuizDatas;
 

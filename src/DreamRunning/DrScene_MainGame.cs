@@ -365,6 +365,10 @@ namespace Zensator.DreamRunning
         public void Update()
         {
             DeltaTime = Time.deltaTime * TimeScale;
+            // The background scrolls at the run's speed, and stands still while time is frozen.
+            var parallax = null != Background ? Background.GetComponent<Parallax>() : null;
+            if (null != parallax)
+                parallax.ParallaxSpeed = BGMoveSpeed * TimeScale;
             
             if (Window.Setting.Popups[(int) DrWindow_MainGame.eActivePopupType.BanPopUp].activeSelf)
             {
@@ -420,6 +424,9 @@ namespace Zensator.DreamRunning
             CurvedWorldController.Instance.bendVerticalSize = curvBend.y;
 
             StageInfo.RemainTime -= DeltaTime;
+            // The run advances by the background speed, so a push-back (negative speed) takes it back.
+            StageInfo.CurrentMoveDistance += BGMoveSpeed * DeltaTime;
+            StageInfo.MaxMoveDistance = Mathf.Max(StageInfo.MaxMoveDistance, StageInfo.CurrentMoveDistance);
             // isGameEnd makes this branch run exactly once. RemainTime is clamped to 0 so the
             // timer UI never shows a negative value.
             if (StageInfo.RemainTime <= 0 && false == StageInfo.isGameEnd)

@@ -11,6 +11,14 @@ namespace Zensator.DreamRunning
     /// </summary>
     public class DrWindow_MainGame : DrWindowBase
     {
+        /// <summary>
+        /// The main game window's own popup slot, after ePopupType.Result.
+        /// </summary>
+        public enum eActivePopupType
+        {
+            BanPopUp = 11
+        }
+
         [Serializable]
         public class NGuiSetting
         {
