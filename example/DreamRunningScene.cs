@@ -119,8 +119,8 @@ namespace Zensator.DreamRunning.Example
             var title = make("Title", window.transform, true);
             LobbyWindow.PostWindow = title;
             text("TitleText", title.transform, "드림 러닝");
-            LobbyWindow.LoginInfo.Id = input("LoginId", title.transform, new Vector3(0, 100, 0));
-            LobbyWindow.LoginInfo.Password = input("LoginPassword", title.transform, new Vector3(0, 0, 0));
+            LobbyWindow.LoginInfo.Id = input("LoginId", title.transform, new Vector3(0, 400, 0));
+            LobbyWindow.LoginInfo.Password = input("LoginPassword", title.transform, new Vector3(0, 340, 0));
             LobbyWindow.LoginInfo.PopupIdError = notice("Popup_IdError", title.transform, "아이디를 확인해 주세요.");
             LobbyWindow.LoginInfo.PopupPasswordError = notice("Popup_PasswordError", title.transform, "비밀번호를 입력해 주세요.");
 
@@ -143,7 +143,7 @@ namespace Zensator.DreamRunning.Example
 
             var signUp = popups[(int)ePopupType.SignUp].transform;
             LobbyWindow.SignUpInfo.SignUpInputs = new StringInputFieldDictionary();
-            var y = 300;
+            var y = 260;
             foreach (var key in new[] { "Id", "Password", "PasswordCheck", "Name", "School", "Grade", "Class", "Number" })
             {
                 var field = input("SignUp_" + key, signUp, new Vector3(0, y -= 60, 0));

@@ -145,7 +145,10 @@ namespace Zensator.DreamRunning.Example
             var open = Scene.Screens.Where(s => s.activeInHierarchy).Select(s => s.name).ToList();
             sb.AppendLine("open: " + (open.Count > 0 ? string.Join(", ", open) : "-"));
             var texts = Scene.Canvas.GetComponentsInChildren<Text>().Where(t => t.text.Length > 0);
-            sb.AppendLine("texts: " + string.Join(" | ", texts.Select(t => $"{t.name}={t.text.Replace("\n", " ")}")));
+            sb.AppendLine("texts: " + string.Join(" | ", texts.Select(t => $"{t.name}={t.text.Replace("\n", " ")}{(t.color.g == 0 && t.color.r == 1 ? "(red)" : "")}")));
+            var fields = Scene.Canvas.GetComponentsInChildren<InputField>();
+            if (fields.Length > 0)
+                sb.AppendLine("fields: " + string.Join(" | ", fields.Select(f => $"{f.name}=[{(f.contentType == InputField.ContentType.Password ? new string('*', f.text.Length) : f.text)}]")));
             var fade = DrRoot.Instance.FadeInOutImage;
             if (fade.gameObject.activeInHierarchy)
                 sb.AppendLine($"fade: {fade.color.a:0.00}");
@@ -161,8 +164,13 @@ namespace Zensator.DreamRunning.Example
                 sb.AppendLine($"stage: {(int)DrNetDataCenter.MainStage + 1}-{(int)DrNetDataCenter.SubStage + 1}  runner z {runner?.transform.position.z:0.00}"
                     + $"  candies {game.StageInfo.CandyItemCount}  bend {curve.bendHorizontalSize:0.0}/{curve.bendVerticalSize:0.0}"
                     + $"  answers: {string.Join(" / ", answers)}");
+                var edit = game.EditBackground;
+                sb.AppendLine($"map: coins {count<DrPickObject>(game.Background)} traps {count<DrTrapObject>(game.Background)}"
+                    + $"  edit background: coins {count<DrPickObject>(edit.gameObject)} traps {count<DrTrapObject>(edit.gameObject)}");
             }
             return sb.ToString();
         }
+
+        private static int count<T>(GameObject root) => null == root ? 0 : root.GetComponentsInChildren<T>(true).Length;
     }
 }
