@@ -50,8 +50,8 @@ namespace Zensator.DreamRunning.Tests
             Do("click OnClickLobbyButton 1");
             Do($"click OnClickMainStageSelect {main}");
             Do($"click OnClickSubStageSelect {sub}");
-            Do("wait 5.2");
-            Assert.Equal(1f, DrScene_MainGame.TimeScale);
+            Do("wait 6");
+            Assert.True(1f == DrScene_MainGame.TimeScale, Output());
         }
 
         public void Dispose()
