@@ -12,7 +12,6 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Linear,
         OutQuad,
         InCirc,
         OutBack,
@@ -261,8 +260,6 @@ namespace DG.Tweening
             const float back = 1.70158f;
             switch (ease)
             {
-                case Ease.Linear:
-                    return t;
                 case Ease.InCirc:
                     return 1 - (float)Math.Sqrt(1 - t * t);
                 case Ease.OutBack:

@@ -72,10 +72,7 @@ namespace Zensator.DreamRunning.Tests
         [Fact]
         public void Lobby_buttons_open_popups_and_close_steps_back()
         {
-            Do("click OnClickGuestLogin");
-            Do("click OnClickGuestLoginGradeSelect 3학년");
-            Do("click OnClickGradeSelect");
-            Do("click OnClickLobbyButton 1");
+            ToStageChoice();
             Assert.True(Open("Popup_StageSelect"));
             Do("click OnClickMainStageSelect 0");
             Do("click OnClickMainStageSelect 7");
@@ -106,10 +103,7 @@ namespace Zensator.DreamRunning.Tests
         [Fact]
         public void Sub_stage_choice_fades_out_into_the_main_game()
         {
-            Do("click OnClickGuestLogin");
-            Do("click OnClickGuestLoginGradeSelect 3학년");
-            Do("click OnClickGradeSelect");
-            Do("click OnClickLobbyButton 1");
+            ToStageChoice();
             Do("click OnClickMainStageSelect 3");
             Do("click OnClickSubStageSelect 0");
             Do("wait 1.2");

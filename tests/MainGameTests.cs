@@ -46,10 +46,7 @@ namespace Zensator.DreamRunning.Tests
         [Fact]
         public void Stage_starts_with_its_music_map_and_runner_frozen_until_the_start_banner()
         {
-            Do("click OnClickGuestLogin");
-            Do("click OnClickGuestLoginGradeSelect 3학년");
-            Do("click OnClickGradeSelect");
-            Do("click OnClickLobbyButton 1");
+            ToStageChoice();
             Do("click OnClickMainStageSelect 5");
             Do("click OnClickSubStageSelect 1");
             Do("wait 1.2");
@@ -323,10 +320,7 @@ namespace Zensator.DreamRunning.Tests
             Assert.True(Game.Background == null);
             Assert.Contains("[sound] BGM_Lobby (loop)", Output());
 
-            Do("click OnClickGuestLogin");
-            Do("click OnClickGuestLoginGradeSelect 3학년");
-            Do("click OnClickGradeSelect");
-            Do("click OnClickLobbyButton 1");
+            ToStageChoice();
             Do("click OnClickMainStageSelect 2");
             Do("click OnClickSubStageSelect 1");
             Do("wait 6");

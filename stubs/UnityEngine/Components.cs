@@ -288,8 +288,6 @@ namespace UnityEngine
         private readonly Dictionary<string, float> _floats = new();
 
         public void SetFloat(string name, float value) => _floats[name] = value;
-
-        public float GetFloat(string name) => _floats.TryGetValue(name, out var value) ? value : 0;
     }
 
     public class AudioClip : Object

@@ -78,10 +78,6 @@ namespace UnityEngine
         internal bool _dying;
         private Transform _transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         /// <summary>Passing typeof(RectTransform) makes a UI object whose transform is a RectTransform.</summary>
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
@@ -151,16 +147,6 @@ namespace UnityEngine
                     return t;
             }
             return default;
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in _components)
-            {
-                if (type.IsInstanceOfType(c) && !c._destroyed)
-                    return c;
-            }
-            return null;
         }
 
         public T[] GetComponents<T>()

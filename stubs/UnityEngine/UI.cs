@@ -66,7 +66,7 @@ namespace UnityEngine.UI
         public float value;
     }
 
-    public class InputField : Selectable, IPointerClickHandler
+    public class InputField : Selectable
     {
         public enum ContentType
         {
@@ -77,20 +77,11 @@ namespace UnityEngine.UI
         public string text = "";
         public ContentType contentType;
 
-        public bool isFocused { get; private set; }
-
-        /// <summary>A click selects the field and starts editing it.</summary>
+        /// <summary>A click selects the field for typing.</summary>
         public void OnPointerClick(PointerEventData eventData)
         {
-            isFocused = true;
             if (null != EventSystem.current)
                 EventSystem.current.SetSelectedGameObject(gameObject);
-        }
-
-        protected override void OnDisable()
-        {
-            base.OnDisable();
-            isFocused = false;
         }
     }
 }
@@ -106,19 +97,11 @@ namespace UnityEngine.EventSystems
         void OnPointerDown(PointerEventData eventData);
     }
 
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            currentInputModule = eventSystem;
         }
-
-        public EventSystem currentInputModule { get; }
     }
 
     public class PointerEventData : BaseEventData

@@ -156,17 +156,10 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Tab,
         Space,
-        Return,
-        Escape,
         A,
         D,
-        S,
-        W,
-        UpArrow,
-        DownArrow,
         RightArrow,
         LeftArrow
     }
@@ -192,31 +185,16 @@ namespace UnityEngine
         internal static void EndFrame() => _down.Clear();
     }
 
-    public enum LogType
-    {
-        Error,
-        Assert,
-        Warning,
-        Log,
-        Exception
-    }
-
-    /// <summary>Writes to the console and tells Application.logMessageReceived.</summary>
+    /// <summary>Writes to the console.</summary>
     public static class Debug
     {
-        public static void Log(object message) => Write(message?.ToString(), "", LogType.Log);
+        public static void Log(object message) => Console.WriteLine(message);
 
-        public static void LogWarning(object message) => Write(message?.ToString(), "", LogType.Warning);
+        public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
 
-        public static void LogError(object message) => Write(message?.ToString(), "", LogType.Error);
+        public static void LogError(object message) => Console.WriteLine("[Error] " + message);
 
-        public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
-
-        private static void Write(string message, string stackTrace, LogType type)
-        {
-            Console.WriteLine(type == LogType.Log ? message : $"[{type}] {message}");
-            Application.Tell(message, stackTrace, type);
-        }
+        public static void LogException(Exception exception) => Console.WriteLine($"[Exception] {exception.GetType().Name}: {exception.Message}");
     }
 
     public static class Application
@@ -225,15 +203,9 @@ namespace UnityEngine
 
         public static string absoluteURL { get; set; } = "";
 
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
-
         /// <summary>The host hears of Quit through this event.</summary>
         public static event Action quitting;
 
         public static void Quit() => quitting?.Invoke();
-
-        internal static void Tell(string message, string stackTrace, LogType type) => logMessageReceived?.Invoke(message, stackTrace, type);
     }
 }
