@@ -371,12 +371,15 @@ namespace Zensator.DreamRunning.Tests
         }
 
         [Fact]
-        public void A_second_stage_asks_only_its_own_quizzes()
+        public void A_second_stage_asks_only_its_own_quizzes_and_notes_only_its_own_mistakes()
         {
             StartStage(1, 1);
+            Game.DeleteAllTrapObjects();
+            answer(nextQuestion().wrong);
             Do("click OnClick_Home");
             Do("wait 1.1");
             StartStage(2, 1);
+            Assert.Empty(Game.Quiz.QuizNoteDatas);
             var own = DrDataInfoManager.QuizDatas[4].Where(q => q.Level == 1).SelectMany(q => q.Answers).ToList();
             for (var i = 0; i < 8; i++)
             {

@@ -64,6 +64,7 @@ namespace Zensator.DreamRunning
         public void Init()
         {
             _tempQuizDatas.Clear();
+            _quizNoteDatas.Clear();
             List<DrDataInfo_Quiz> quizes = new List<DrDataInfo_Quiz>();
             var datas = DrDataInfoManager.QuizDatas;
 
