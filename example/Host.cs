@@ -159,17 +159,25 @@ namespace Zensator.DreamRunning.Example
             if (game.gameObject.activeInHierarchy)
             {
                 var runner = game.GetComponentInChildren<DrMainActor>();
-                var answers = game.Quiz.AnswerRoot.GetComponentsInChildren<TextMeshPro>().Select(t => t.text);
+                var x = null == runner ? 0 : runner.transform.position.x;
+                var answers = game.Quiz.AnswerRoot.GetComponentsInChildren<TextMeshPro>().Select(t => $"{lane(t.transform.position.z)}:{t.text}");
+                var ahead = (null == game.Background ? new Component[0] : game.Background.GetComponentsInChildren<DrTrapObject>().Cast<Component>()
+                        .Concat(game.Background.GetComponentsInChildren<DrPickObject>().Where(c => c.MeshRenderer.enabled)))
+                    .Where(c => c.transform.position.x > x - 0.5f && c.transform.position.x < x + 30).OrderBy(c => c.transform.position.x).Take(4)
+                    .Select(c => $"{(c is DrTrapObject t ? t.PrefabType.ToString() : "coin")} {lane(c.transform.position.z)} {c.transform.position.x - x:0}m");
                 var curve = CurvedWorldController.Instance;
-                sb.AppendLine($"stage: {(int)DrNetDataCenter.MainStage + 1}-{(int)DrNetDataCenter.SubStage + 1}  runner z {runner?.transform.position.z:0.00}"
-                    + $"  candies {game.StageInfo.CandyItemCount}  bend {curve.bendHorizontalSize:0.0}/{curve.bendVerticalSize:0.0}"
-                    + $"  answers: {string.Join(" / ", answers)}");
+                sb.AppendLine($"stage: {(int)DrNetDataCenter.MainStage + 1}-{(int)DrNetDataCenter.SubStage + 1}  runner lane {(null == runner ? "-" : lane(runner.transform.position.z))} (z {runner?.transform.position.z:0.00})"
+                    + $"  candies {game.StageInfo.CandyItemCount}  bend {curve.bendHorizontalSize:0.0}/{curve.bendVerticalSize:0.0}");
+                sb.AppendLine($"answers: {string.Join("  ", answers)}  ahead: {string.Join(", ", ahead)}");
                 var edit = game.EditBackground;
                 sb.AppendLine($"map: coins {count<DrPickObject>(game.Background)} traps {count<DrTrapObject>(game.Background)}"
                     + $"  edit background: coins {count<DrPickObject>(edit.gameObject)} traps {count<DrTrapObject>(edit.gameObject)}");
             }
             return sb.ToString();
         }
+
+        /// <summary>L, C or R: the lane nearest to z (left is the larger z).</summary>
+        private static string lane(float z) => z > 1.5f ? "L" : z < -0.6f ? "R" : "C";
 
         private static int count<T>(GameObject root) => null == root ? 0 : root.GetComponentsInChildren<T>(true).Length;
     }
