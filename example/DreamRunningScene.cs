@@ -247,8 +247,11 @@ namespace Zensator.DreamRunning.Example
         private Parallax backgroundPrefab(string name, Transform parent)
         {
             var background = make(name, parent).AddComponent<Parallax>();
+            // Turned so that its local x runs across the lanes (+x toward Left) around the centre lane, and -z
+            // along the track.
             background.CoinRoot = make("CoinRoot", background.transform).transform;
-            background.CoinRoot.localPosition = new Vector3(0, 15, 0);
+            background.CoinRoot.localPosition = new Vector3(0, 15, 0.41f);
+            background.CoinRoot.rotation = Quaternion.Euler(0, -90, 0);
             background.TrapRoot = make("TrapRoot", background.transform).transform;
             background.TrapRoot.localPosition = new Vector3(0, 15, 0);
             make("Ground", background.transform).AddComponent<MeshRenderer>();
@@ -302,7 +305,7 @@ namespace Zensator.DreamRunning.Example
 
         private static readonly float[] s_lanes = { 2.7f, 0.41f, -1.75f };
 
-        /// <summary>A stage's coins: a row every 12 m, switching lanes as it goes.</summary>
+        /// <summary>A stage's coins: a row every 12 m, switching lanes as it goes; laid out for the turned coin root.</summary>
         private GameObject coinLayout(GameObject coinPrefab, int seed)
         {
             var layout = make("CoinLayout" + seed, Assets.transform);
@@ -310,7 +313,7 @@ namespace Zensator.DreamRunning.Example
             {
                 var coin = UnityEngine.Object.Instantiate(coinPrefab, layout.transform);
                 coin.name = "Coin";
-                coin.transform.localPosition = new Vector3(20 + i * 12, 0, s_lanes[(i / 4 + seed) % 3]);
+                coin.transform.localPosition = new Vector3(2 - 2 * ((i / 4 + seed) % 3), 0, -(20 + i * 12));
             }
             return layout;
         }

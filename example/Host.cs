@@ -48,8 +48,8 @@ namespace Zensator.DreamRunning.Example
             switch (words[0].ToLowerInvariant())
             {
                 case "click":
-                    var parts = rest.Split(' ', 2);
-                    Click(parts[0], parts.Length > 1 ? parts[1] : null);
+                    var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Click(parts[0], parts.Skip(1).ToArray());
                     Wait(FrameTime);
                     return true;
                 case "type":
@@ -80,19 +80,19 @@ namespace Zensator.DreamRunning.Example
 
         /// <summary>
         /// A button press: calls the public method on the first active component that has it, with the
-        /// argument as an int, bool, string or the name of a GameObject.
+        /// arguments in turn, each as an int, bool, string or the name of a GameObject.
         /// </summary>
-        public void Click(string method, string argument = null)
+        public void Click(string method, params string[] arguments)
         {
             foreach (var component in PlayerLoop.RootObjects.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).ToList())
             {
                 foreach (var m in component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == method))
                 {
                     var parameters = m.GetParameters();
-                    var given = null == argument ? 0 : 1;
+                    var given = arguments.Length;
                     if (parameters.Length < given || parameters.Skip(given).Any(p => !p.IsOptional))
                         continue;
-                    var args = parameters.Select((p, i) => i < given ? Convert(argument, p.ParameterType) : p.DefaultValue).ToArray();
+                    var args = parameters.Select((p, i) => i < given ? Convert(arguments[i], p.ParameterType) : p.DefaultValue).ToArray();
                     try
                     {
                         m.Invoke(component, args);

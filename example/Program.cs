@@ -22,7 +22,7 @@ namespace Zensator.DreamRunning.Example
                 Console.WriteLine("> " + line);
                 if (!host.Execute(line))
                 {
-                    Console.WriteLine("commands: click <Method> [arg] | type <InputField> <text> | key <KeyCode> [seconds] | stick <x> [seconds] | wait <seconds>");
+                    Console.WriteLine("commands: click <Method> [args] | type <InputField> <text> | key <KeyCode> [seconds] | stick <x> [seconds] | wait <seconds>");
                     continue;
                 }
                 Console.Write(host.Screen());

@@ -5,7 +5,10 @@ using System.Collections.Generic;
 public static class NetworkManager
 {
     public static bool isLogin;
-    public static bool isGuestLogin;
+
+    /// <summary>A guest until the platform sign-in (Login) has happened.</summary>
+    public static bool isGuestLogin => !isLogin;
+
     public static readonly List<string> Told = new();
 
     public static void Login()

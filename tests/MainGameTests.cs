@@ -238,7 +238,7 @@ namespace Zensator.DreamRunning.Tests
         [Fact]
         public void Time_up_shows_the_result_reports_the_clear_and_pages_the_review_note()
         {
-            StartStage(1, 1);
+            StartStage(1, 1, signIn: true);
             Game.DeleteAllTrapObjects();
             answer(nextQuestion().wrong);
             answer(nextQuestion().right);
@@ -264,6 +264,34 @@ namespace Zensator.DreamRunning.Tests
             Do("click OnClick_PrevQuestion");
             Assert.Equal("1 / " + notes.Count, result.ListCountText.text);
             Assert.Equal(notes[0].Answer, result.AnswerText.text);
+        }
+
+        [Fact]
+        public void A_guest_round_reports_nothing_and_a_retry_pages_its_own_note_from_the_first()
+        {
+            StartStage(1, 1);
+            Game.DeleteAllTrapObjects();
+            answer(nextQuestion().right);
+            for (var i = 0; i < 3; i++)
+                answer(nextQuestion().wrong);
+            Game.StageInfo.RemainTime = 0.5f;
+            Do("wait 1");
+            Assert.True(Open("Popup_Result"));
+            Assert.Empty(NetworkManager.Told);
+            Assert.Equal(0, DrNetDataCenter.StageInfos[2, 0, 0].StarCount);
+            Do("click OnClick_NextQuestion");
+            Do("click OnClick_NextQuestion");
+
+            Do("click Retry");
+            Do("wait 6");
+            Game.DeleteAllTrapObjects();
+            answer(nextQuestion().wrong);
+            Game.StageInfo.RemainTime = 0.5f;
+            Do("wait 1");
+            Output();
+            Do("click OnClick_PrevQuestion");
+            Assert.Equal("1 / 1", Game.Window.ResultInfo.ListCountText.text);
+            Assert.DoesNotContain("Exception", Output());
         }
 
         [Fact]

@@ -29,9 +29,9 @@ namespace Zensator.DreamRunning.Tests
             var edit = Game.EditBackground;
             Do("click LoadItemObjects 2_1");
             Assert.Equal(240, count<DrPickObject>(Game.Background.transform));
-            Game.LoadItemObjects("2_1", true);
-            Game.LoadTrapObjects("2_1", true);
-            Assert.Equal((240, 32), (count<DrPickObject>(edit.CoinRoot), count<DrTrapObject>(edit.TrapRoot)));
+            Do("click LoadItemObjects 2_1 true");
+            Do("click LoadTrapObjects 2_1 true");
+            Assert.Contains("edit background: coins 240 traps 32", Host.Screen());
             var firstCoin = edit.CoinRoot.GetChild(0).position;
 
             Do("click SaveItemObjects test_1");
@@ -57,16 +57,20 @@ namespace Zensator.DreamRunning.Tests
         public void Shuffles_move_coins_between_lanes_and_renew_traps_in_place()
         {
             StartStage(1, 1);
+            var coins = Game.Background.GetComponentsInChildren<DrPickObject>().Select(c => c.transform).ToList();
+            System.Func<List<double>> along = () => coins.Select(c => System.Math.Round(c.position.x - Game.Background.transform.position.x, 3)).ToList();
+            var before = along();
             Do("click SuffleItemObjects");
-            var lanes = Game.Background.GetComponentsInChildren<DrPickObject>().Select(c => c.transform.localPosition.x).Distinct().OrderBy(x => x);
-            Assert.Equal(new[] { -2f, 0f, 2.000001f }, lanes);
+            Assert.Equal(before, along());
+            var lanes = coins.Select(c => System.Math.Round(c.position.z, 2)).Distinct().OrderBy(z => z);
+            Assert.Equal(new[] { -1.59, 0.41, 2.41 }, lanes);
 
             var root = Game.Background.GetComponent<MoreMountains.InfiniteRunnerEngine.Parallax>().TrapRoot;
-            var before = root.GetComponentsInChildren<DrTrapObject>().Select(t => t.transform.localPosition).ToList();
+            var places = root.GetComponentsInChildren<DrTrapObject>().Select(t => t.transform.localPosition).ToList();
             Do("click ShuffleTrapObjects");
             var after = root.GetComponentsInChildren<DrTrapObject>();
-            Assert.Equal(before.Count, after.Length);
-            Assert.All(after, t => Assert.Contains(t.transform.localPosition, before));
+            Assert.Equal(places.Count, after.Length);
+            Assert.All(after, t => Assert.Contains(t.transform.localPosition, places));
             Assert.DoesNotContain(after, t => t.PrefabType == ePrefabType.Trap04);
 
             Do("click DeleteAllItemObjects");

@@ -41,19 +41,19 @@ namespace Zensator.DreamRunning.Tests
 
         public bool Open(string name) => Host.Scene.Screens.Find(s => s.name == name).activeInHierarchy;
 
-        /// <summary>As a guest of grade 3, goes to the main stage choice.</summary>
-        public void ToStageChoice()
+        /// <summary>As a guest (or signed in through Enter) of grade 3, goes to the main stage choice.</summary>
+        public void ToStageChoice(bool signIn = false)
         {
-            Do("click OnClickGuestLogin");
+            Do(signIn ? "click OnClickEnter" : "click OnClickGuestLogin");
             Do("click OnClickGuestLoginGradeSelect 3학년");
             Do("click OnClickGradeSelect");
             Do("click OnClickLobbyButton 1");
         }
 
         /// <summary>Picks the stage and waits until the ready sequence has ended.</summary>
-        public void StartStage(int main, int sub)
+        public void StartStage(int main, int sub, bool signIn = false)
         {
-            ToStageChoice();
+            ToStageChoice(signIn);
             Do($"click OnClickMainStageSelect {main}");
             Do($"click OnClickSubStageSelect {sub}");
             Do("wait 6");

@@ -65,6 +65,7 @@ namespace Zensator.DreamRunning
         {
             _tempQuizDatas.Clear();
             _quizNoteDatas.Clear();
+            QuizNoteIndex = 0;
             List<DrDataInfo_Quiz> quizes = new List<DrDataInfo_Quiz>();
             var datas = DrDataInfoManager.QuizDatas;
 

@@ -25,9 +25,13 @@ namespace UnityEngine
         internal (Vector3 min, Vector3 max) Bounds()
         {
             var scale = transform.lossyScale;
-            var c = transform.position + Vector3.Scale(scale, center);
+            var turn = transform.rotation;
+            var c = transform.position + turn * Vector3.Scale(scale, center);
             var half = Vector3.Scale(scale, size) * 0.5f;
-            half = new Vector3(Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z));
+            // The turned box's extent along each world axis.
+            var (x, y, z) = (turn * new Vector3(half.x, 0, 0), turn * new Vector3(0, half.y, 0), turn * new Vector3(0, 0, half.z));
+            half = new Vector3(Math.Abs(x.x) + Math.Abs(y.x) + Math.Abs(z.x), Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y),
+                Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z));
             return (c - half, c + half);
         }
     }

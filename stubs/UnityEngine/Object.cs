@@ -60,7 +60,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             var t = TransformOf(original);
-            return Cloner.Clone(original, parent, t?.localPosition ?? Vector3.zero, t?.rotation ?? Quaternion.identity, false);
+            return Cloner.Clone(original, parent, t?.localPosition ?? Vector3.zero, t?._localRotation ?? Quaternion.identity, false);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object

@@ -318,10 +318,15 @@ namespace UnityEngine
             else
                 parent._children.Add(copy.transform);
             if (worldPosition)
+            {
                 copy.transform.position = position;
+                copy.transform.rotation = rotation;
+            }
             else
+            {
                 copy.transform.localPosition = position;
-            copy.transform.rotation = rotation;
+                copy.transform._localRotation = rotation;
+            }
             PlayerLoop.Refresh(copy);
             return original is GameObject ? (T)(Object)copy : (T)map[original];
         }
@@ -336,7 +341,7 @@ namespace UnityEngine
             map[from] = to;
             to.localPosition = from.localPosition;
             to.localScale = from.localScale;
-            to.rotation = from.rotation;
+            to._localRotation = from._localRotation;
             if (from is RectTransform rectFrom)
                 ((RectTransform)to).sizeDelta = rectFrom.sizeDelta;
             foreach (var c in source._components)

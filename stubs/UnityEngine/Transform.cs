@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Transform and RectTransform.
-// Positions go through the parents' positions and scales; rotation is kept but not applied.
+// Positions go through the parents' positions, rotations and scales.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,7 +13,13 @@ namespace UnityEngine
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Quaternion rotation { get; set; } = Quaternion.identity;
+        internal Quaternion _localRotation = Quaternion.identity;
+
+        public Quaternion rotation
+        {
+            get => _parent is null ? _localRotation : _parent.rotation * _localRotation;
+            set => _localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
+        }
 
         public Transform parent
         {
@@ -27,8 +33,8 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => _parent is null ? localPosition : _parent.position + Vector3.Scale(_parent.lossyScale, localPosition);
-            set => localPosition = _parent is null ? value : Divide(value - _parent.position, _parent.lossyScale);
+            get => _parent is null ? localPosition : _parent.position + _parent.rotation * Vector3.Scale(_parent.lossyScale, localPosition);
+            set => localPosition = _parent is null ? value : Divide(Quaternion.Inverse(_parent.rotation) * (value - _parent.position), _parent.lossyScale);
         }
 
         private static Vector3 Divide(Vector3 v, Vector3 s)
@@ -40,6 +46,7 @@ namespace UnityEngine
         {
             var worldPosition = position;
             var worldScale = lossyScale;
+            var worldRotation = rotation;
             Detach();
             _parent = p;
             if (p is null)
@@ -49,6 +56,7 @@ namespace UnityEngine
             if (worldPositionStays)
             {
                 position = worldPosition;
+                rotation = worldRotation;
                 localScale = p is null ? worldScale : Divide(worldScale, p.lossyScale);
             }
             PlayerLoop.Refresh(gameObject);
