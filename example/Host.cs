@@ -49,7 +49,7 @@ namespace Zensator.DreamRunning.Example
             {
                 case "click":
                     var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    Click(parts[0], parts.Skip(1).ToArray());
+                    Click(parts.FirstOrDefault() ?? "", parts.Skip(1).ToArray());
                     Wait(FrameTime);
                     return true;
                 case "type":
