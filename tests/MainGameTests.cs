@@ -267,13 +267,14 @@ namespace Zensator.DreamRunning.Tests
         }
 
         [Fact]
-        public void A_guest_round_reports_nothing_and_a_retry_pages_its_own_note_from_the_first()
+        public void A_guest_round_reports_nothing_and_a_retry_asks_anew_and_pages_its_own_note_from_the_first()
         {
             StartStage(1, 1);
             Game.DeleteAllTrapObjects();
             answer(nextQuestion().right);
             for (var i = 0; i < 3; i++)
                 answer(nextQuestion().wrong);
+            nextQuestion();
             Game.StageInfo.RemainTime = 0.5f;
             Do("wait 1");
             Assert.True(Open("Popup_Result"));
@@ -292,6 +293,21 @@ namespace Zensator.DreamRunning.Tests
             Do("click OnClick_PrevQuestion");
             Assert.Equal("1 / 1", Game.Window.ResultInfo.ListCountText.text);
             Assert.DoesNotContain("Exception", Output());
+        }
+
+        [Fact]
+        public void With_no_wrong_answer_the_note_buttons_leave_the_page()
+        {
+            StartStage(1, 1);
+            Game.StageInfo.RemainTime = 0.5f;
+            Do("wait 1");
+            Assert.Equal("0", Game.Window.ResultInfo.WrongAnswerText.text);
+            var page = Game.Window.ResultInfo.ListCountText.text;
+            Output();
+            Do("click OnClick_PrevQuestion");
+            Do("click OnClick_NextQuestion");
+            Assert.DoesNotContain("Exception", Output());
+            Assert.Equal(page, Game.Window.ResultInfo.ListCountText.text);
         }
 
         [Fact]

@@ -66,6 +66,7 @@ namespace Zensator.DreamRunning
             _tempQuizDatas.Clear();
             _quizNoteDatas.Clear();
             QuizNoteIndex = 0;
+            SetActiveQuestion(false);
             List<DrDataInfo_Quiz> quizes = new List<DrDataInfo_Quiz>();
             var datas = DrDataInfoManager.QuizDatas;
 
@@ -170,10 +171,13 @@ namespace Zensator.DreamRunning
         }
 
         /// <summary>
-        /// Needs at least one note entry; an empty note list makes the index out of range.
+        /// An empty note list leaves the page as it is.
         /// </summary>
         public void ResetQuizNote()
         {
+            if(_quizNoteDatas.Count <= 0)
+                return;
+
             DrWindow_MainGame mainGameWindow = Scene_MainGame.Window;
             mainGameWindow.ResultInfo.QuestionText.text = _quizNoteDatas[QuizNoteIndex].Question;
             mainGameWindow.ResultInfo.AnswerText.text = _quizNoteDatas[QuizNoteIndex].Answer;
