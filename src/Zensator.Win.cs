@@ -51,7 +51,7 @@ namespace Zensator
         {
             var activeSelf = go.activeSelf;
             go.SetActive(!activeSelf);
-            return activeSelf;
+            return !activeSelf;
         }
 
         public override void Awake()

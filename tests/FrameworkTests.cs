@@ -76,7 +76,7 @@ namespace Zensator.DreamRunning.Tests
             Assert.False(window.ToggleOpenClose());
             Assert.True(window.ToggleOpenClose());
             var child = ui("Child", window.transform);
-            Assert.True(window.ToggleOpenClose(child));
+            Assert.False(window.ToggleOpenClose(child));
             Assert.False(child.activeSelf);
             window.SetPosition(new Vector3(30, 40, 0));
             Assert.Equal(new Vector2(30, 40), window.RectTransform.anchoredPosition);

@@ -90,12 +90,15 @@ namespace Zensator.DreamRunning.Tests
             var (right, _, _) = nextQuestion();
             Assert.False(string.IsNullOrEmpty(Game.Quiz.QuestionText.text));
             Output();
+            var passed = answers;
             answer(right);
             Assert.Equal((1, 1), (Game.StageInfo.CorrectAnswerCount, Game.StageInfo.TotalAnswerCount));
             Assert.True(Game.StageInfo.BonusScore >= 500);
             Assert.Equal(8.5f, Game.BGMoveSpeed);
             Assert.True(Game.Window.ScoreInfo.AnswerMark.transform.Find("Correct").gameObject.activeSelf);
             Assert.Contains("[sound] CorrectAnswer", Output());
+            Do("wait 3");
+            Assert.All(passed, a => Assert.True(a == null));
 
             var (_, wrong, quiz) = nextQuestion();
             answer(wrong);
@@ -140,6 +143,7 @@ namespace Zensator.DreamRunning.Tests
         public void Space_uses_a_candy_for_two_seconds_of_invincible_speed()
         {
             StartStage(1, 1);
+            DrEffectManager.Instance.Prefabs.SpeedEffect.AddComponent<TrailRenderer>();
             Do("key Space");
             Assert.False(runner.IsInvincibility);
             Game.StageInfo.CandyItemCount = 1;
@@ -151,6 +155,9 @@ namespace Zensator.DreamRunning.Tests
             Do("wait 2.1");
             Assert.False(runner.IsInvincibility);
             Assert.Equal(7f, Game.BGMoveSpeed);
+            Game.StageInfo.CandyItemCount = 1;
+            Do("key Space");
+            Assert.True(Camera.main.GetComponentInChildren<TrailRenderer>().emitting);
         }
 
         [Fact]
@@ -328,6 +335,7 @@ namespace Zensator.DreamRunning.Tests
             Do("click OnClickNextImage false");
             Do("click OnClickNextImage false");
             Assert.Equal(help.Explanations[4], help.Tx_Explanation.text);
+            Do("click OnClick_Help");
             Do("click OnClick_PrevPopUp");
             Assert.False(Open("Window_Help"));
             Assert.True(Open("Popup_Pause"));
@@ -382,6 +390,8 @@ namespace Zensator.DreamRunning.Tests
             Game.Window.GameStartUIAnimation();
             Assert.True(gui.ReadyAnimUI.activeSelf);
             Do("wait 2.25");
+            Assert.False(gui.ReadyAnimUI.activeSelf);
+            Assert.True(gui.StartAnimUI.activeSelf);
             Assert.Equal(new Vector3(1500, 0, 0), gui.StartAnimUI.transform.localPosition);
             Do("wait 0.2");
             Assert.Equal(1f, gui.StartAnimUI.transform.localScale.x, 3);
@@ -407,6 +417,9 @@ namespace Zensator.DreamRunning.Tests
             Assert.True(first.gameObject.activeSelf);
             Do("wait 1.1");
             Assert.False(first.gameObject.activeSelf);
+            var active = (System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<DrEffectBase>>)typeof(DrEffectManager)
+                .GetField("_activeEffects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(effects);
+            Assert.DoesNotContain(first, active[prefab.name]);
             Assert.Same(first, effects.Add<DrEffectBase>(prefab, Vector3.zero));
             var second = effects.Add<DrEffectBase>(prefab, effects.transform);
             Assert.NotSame(first, second);

@@ -265,6 +265,11 @@ namespace Zensator.DreamRunning
                 for (int i = 0, len = _lights.Length; i < len; ++i)
                     _lights[i].enabled = true;
             }
+            if (null != _trailRenderers)
+            {
+                for (int i = 0, len = _trailRenderers.Length; i < len; ++i)
+                    _trailRenderers[i].emitting = true;
+            }
         }
         public virtual void Pause()
         {
@@ -295,7 +300,7 @@ namespace Zensator.DreamRunning
             if (null != _animators)
             {
                 for (int i = 0, len = _animators.Length; i < len; ++i)
-                    _animators[i].speed = _origin_anim_speeds[i];
+                    _animators[i].speed = _origin_anim_speeds[i] * DrEffectManager.TimeScale;
             }
         }
 

@@ -155,6 +155,8 @@ namespace Zensator.DreamRunning
             {
                 effect.gameObject.SetActive(false);
                 array.Add(effect);
+                if (_activeEffects.TryGetValue(effect.name, out var activeEffcetArray))
+                    activeEffcetArray.Remove(effect);
                 // Moves the effect back under the manager only if the effect asks for it, so
                 // pooled objects don't stay attached to destroyed parents.
                 if (effect.ResetParent && this.transform != effect.transform.parent)
@@ -174,7 +176,8 @@ namespace Zensator.DreamRunning
         {
             foreach (var kv in _activeEffects)
             {
-                foreach (var effect in kv.Value)
+                // A copy, since an immediate Destroy takes the effect off this list through Remove.
+                foreach (var effect in kv.Value.ToArray())
                 {
                     if (null == effect)
                         continue;

@@ -42,6 +42,7 @@ namespace Zensator.DreamRunning
         public void OnEnable()
         {
             _isDamage = false;
+            _isInvincibility = false;
             _delay = 0;
             // Resets the animation base speed each time the actor is enabled, so a speed from the
             // last run does not carry over.

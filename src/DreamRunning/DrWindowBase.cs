@@ -78,11 +78,10 @@ namespace Zensator.DreamRunning
         /// <param name="openPopupType">열고 싶은 팝업 type.</param>
         public void ActivePopup(ePopupType openPopupType)
         {
-            // The previous type is overwritten even when the same type is requested again, so a
-            // repeated open loses the older history.
+            // A repeated open of the pop-up already shown changes nothing, so the history is kept.
+            if (openPopupType == _currentPopupType) return;
             _prevPopupType = _currentPopupType;
             _currentPopupType = openPopupType;
-            if (_prevPopupType == _currentPopupType) return;
 
             if (_prevPopupType > ePopupType.None)
                 Setting.Popups[(int)_prevPopupType].SetActive(false);

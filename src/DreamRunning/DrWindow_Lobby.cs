@@ -261,6 +261,11 @@ namespace Zensator.DreamRunning
                 LoginInfo.PopupPasswordError.SetActive(true);
                 return;
             }
+            if (string.IsNullOrEmpty(LoginInfo.Id.text))
+            {
+                LoginInfo.PopupIdError.SetActive(true);
+                return;
+            }
 
             LoginInfo.IsGuest = false;
 

@@ -163,14 +163,13 @@ namespace Zensator.DreamRunning
 
             GuiSetting.ReadyAnimUI.SetActive(true);
             sequence.Append(GuiSetting.ReadyAnimUI.transform.DOScale(1f, 1.0f).SetEase(Ease.OutBack));
-            // The callback is set on the sequence that AppendInterval returns, and that is the
-            // same sequence, so this assignment is replaced by the one further down. Only the last
-            // onComplete runs, at the end of the whole sequence.
-            sequence.AppendInterval(0.2f).onComplete = () =>
+            // A callback in the sequence, since AppendInterval returns the same sequence and the
+            // onComplete set further down would replace this one.
+            sequence.AppendInterval(0.2f).AppendCallback(() =>
             {
                 GuiSetting.ReadyAnimUI.SetActive(false);
                 GuiSetting.StartAnimUI.SetActive(true);
-            };
+            });
             sequence.Append(GuiSetting.StartAnimUI.transform.DOLocalMove(new Vector3(1500, 0, 0), 1f));
             sequence.Append(GuiSetting.StartAnimUI.transform.DOScaleX(1f, 0.2f).SetEase(Ease.InOutBack));
 
@@ -181,13 +180,13 @@ namespace Zensator.DreamRunning
         }
 
         /// <summary>
-        /// Records the stage clear on the server for non-guest users, freezes the timer animation,
+        /// Records a cleared stage on the server for non-guest users, freezes the timer animation,
         /// opens the result popup and shows stars by correct and wrong answer counts.
         /// </summary>
         public void PopUpResultWindow(bool isClear = true)
         {
             // 게스트 계정이 아니면 clear 목록에 추가합니다.
-            if (!NetworkManager.isGuestLogin)
+            if (!NetworkManager.isGuestLogin && isClear)
             {
                 // Stage indices are zero-based here and sent one-based; CheckNewRecord below gets
                 // them zero-based.
