@@ -60,7 +60,7 @@ namespace Zensator.DreamRunning.Tests
             var coins = Game.Background.GetComponentsInChildren<DrPickObject>().Select(c => c.transform).ToList();
             System.Func<List<double>> along = () => coins.Select(c => System.Math.Round(c.position.x - Game.Background.transform.position.x, 3)).ToList();
             var before = along();
-            Do("click SuffleItemObjects");
+            Do("click ShuffleItemObjects");
             Assert.Equal(before, along());
             var lanes = coins.Select(c => System.Math.Round(c.position.z, 2)).Distinct().OrderBy(z => z);
             Assert.Equal(new[] { -1.59, 0.41, 2.41 }, lanes);

@@ -73,7 +73,7 @@ namespace Zensator.DreamRunning
         /// </summary>
         public void Awake()
         {
-            #region Parcitle System initializing | 파티클 시스템 초기화
+            #region Particle System initializing | 파티클 시스템 초기화
             if (null == _particle_systems)
             {
                 this._particle_systems = this.GetComponentsInChildren<ParticleSystem>();
@@ -151,7 +151,7 @@ namespace Zensator.DreamRunning
 
         /// <summary>
         /// 이펙트 삭제 루틴을 시작합니다.
-        /// (1)이펙트의 오브젝트를 삭제하지 않고 재사용하기 때문에 Destory()를 사용 하지 마세요!!
+        /// (1)이펙트의 오브젝트를 삭제하지 않고 재사용하기 때문에 Destroy()를 사용 하지 마세요!!
         /// </summary>
         public void Destroy(bool immediate = false)
         {
@@ -171,11 +171,11 @@ namespace Zensator.DreamRunning
             {
                 if (null != _destroy_coroutine)
                     StopCoroutine(_destroy_coroutine);
-                _destroy_coroutine = StartCoroutine(this.CorutineDestory());
+                _destroy_coroutine = StartCoroutine(this.CoroutineDestroy());
             }
         }
 
-        protected virtual IEnumerator CorutineDestory()
+        protected virtual IEnumerator CoroutineDestroy()
         {
             if (null != _particle_systems)
             {
@@ -324,7 +324,7 @@ namespace Zensator.DreamRunning
                     // 화면 밖에서도 항상 시뮬레이션
                     var psm = ps.main;
                     // Forces simulation while off screen so that remaining particles still die out
-                    // and CorutineDestory can finish.
+                    // and CoroutineDestroy can finish.
                     psm.cullingMode = ParticleSystemCullingMode.AlwaysSimulate;
                     // 정지
                     ps.Stop(true, ParticleSystemStopBehavior.StopEmitting);

@@ -91,11 +91,11 @@ namespace Zensator.DreamRunning
                 _effectPools.Add(prefab.name, array);
             }
 
-            if (false == _activeEffects.TryGetValue(prefab.name, out var activeEffcetArray))
+            if (false == _activeEffects.TryGetValue(prefab.name, out var activeEffectList))
             {
-                _activeEffects.Add(prefab.name, activeEffcetArray = new List<DrEffectBase>());
+                _activeEffects.Add(prefab.name, activeEffectList = new List<DrEffectBase>());
             }
-            activeEffcetArray.Add(effect);
+            activeEffectList.Add(effect);
 
             return effect;
         }
@@ -136,11 +136,11 @@ namespace Zensator.DreamRunning
                 _effectPools.Add(prefab.name, array);
             }
 
-            if (false == _activeEffects.TryGetValue(prefab.name, out var activeEffcetArray))
+            if (false == _activeEffects.TryGetValue(prefab.name, out var activeEffectList))
             {
-                _activeEffects.Add(prefab.name, activeEffcetArray = new List<DrEffectBase>());
+                _activeEffects.Add(prefab.name, activeEffectList = new List<DrEffectBase>());
             }
-            activeEffcetArray.Add(effect);
+            activeEffectList.Add(effect);
 
             return effect;
         }
@@ -155,8 +155,8 @@ namespace Zensator.DreamRunning
             {
                 effect.gameObject.SetActive(false);
                 array.Add(effect);
-                if (_activeEffects.TryGetValue(effect.name, out var activeEffcetArray))
-                    activeEffcetArray.Remove(effect);
+                if (_activeEffects.TryGetValue(effect.name, out var activeEffectList))
+                    activeEffectList.Remove(effect);
                 // Moves the effect back under the manager only if the effect asks for it, so
                 // pooled objects don't stay attached to destroyed parents.
                 if (effect.ResetParent && this.transform != effect.transform.parent)

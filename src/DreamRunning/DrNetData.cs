@@ -43,14 +43,14 @@ namespace Zensator.DreamRunning
         public static eSubStage SubStage;
         public static void InitVirtualDatas()
         {
-            GeustLogin();
+            GuestLogin();
         }
 
         /// <summary>
         /// Fills every slot from the first enum values up to index 5 on each axis, unlocked and
         /// with zero stars. Grade is left unset, and any slots before Es3 or One stay null.
         /// </summary>
-        public static void GeustLogin()
+        public static void GuestLogin()
         {
             for (var grade = eGrade.Es3; (int)grade < 6; grade++)
             {

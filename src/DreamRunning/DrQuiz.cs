@@ -67,14 +67,14 @@ namespace Zensator.DreamRunning
             _quizNoteDatas.Clear();
             QuizNoteIndex = 0;
             SetActiveQuestion(false);
-            List<DrDataInfo_Quiz> quizes = new List<DrDataInfo_Quiz>();
+            List<DrDataInfo_Quiz> quizzes = new List<DrDataInfo_Quiz>();
             var datas = DrDataInfoManager.QuizDatas;
 
             // Data keys are MainStage plus 3; above 6 the sets for keys 6 and 5 are merged.
             var val = (int)DrNetDataCenter.MainStage + 3;
             if (val <= 6)
             {
-                if (!datas.TryGetValue(val, out quizes))
+                if (!datas.TryGetValue(val, out quizzes))
                 {
                     JLogger.WriteError(string.Format("{0} is not valid !", DrNetDataCenter.Grade));
                     return;
@@ -90,18 +90,18 @@ namespace Zensator.DreamRunning
                     return;
                 }
 
-                quizes.Clear();
+                quizzes.Clear();
                 foreach (var data in dataA)
                 {
-                    quizes.Add(data);
+                    quizzes.Add(data);
                 }
                 foreach (var data in dataB)
                 {
-                    quizes.Add(data);
+                    quizzes.Add(data);
                 }
             }
 
-            foreach(var data in quizes)
+            foreach(var data in quizzes)
             {
                 // Only quizzes whose Level equals SubStage + 1 are used.
                 if(data.Level == (int)DrNetDataCenter.SubStage + 1)
@@ -197,7 +197,7 @@ namespace Zensator.DreamRunning
             ResetQuizNote();
         }
 
-        public void OnCollision(string answer, Vector3 wolrdPosition)
+        public void OnCollision(string answer, Vector3 worldPosition)
         {
             SetActiveQuestion(false);
             // Exact ordinal string match against the correct answer.
@@ -220,7 +220,7 @@ namespace Zensator.DreamRunning
                         canvasRectTransform = canvasRectTransform.transform.parent.transform as RectTransform;
                     }
 
-                    Vector2 screenPositionToCandyUI = Camera.main.WorldToViewportPoint(wolrdPosition);
+                    Vector2 screenPositionToCandyUI = Camera.main.WorldToViewportPoint(worldPosition);
                     // Maps viewport 0..1 to anchored coordinates centred on the canvas. Example: x
                     // 0.75 on a width of 1000 gives 250.
                     var positionToCandyUI = new Vector2(screenPositionToCandyUI.x * canvasRectTransform.sizeDelta.x - canvasRectTransform.sizeDelta.x * 0.5f,
@@ -255,7 +255,7 @@ namespace Zensator.DreamRunning
                 // twice.
                 _quizNoteDatas.Add(_currentQuizData);
                 JSoundManager.Instance.PlayEffectSync("WrongBlock");
-                Scene_MainGame.WorngQuiz();
+                Scene_MainGame.WrongQuiz();
             }
         }
 

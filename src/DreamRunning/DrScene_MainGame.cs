@@ -154,7 +154,7 @@ namespace Zensator.DreamRunning
 
         private DrCurveInfo _curveInfo;
 
-        public enum eLanePostion
+        public enum eLanePosition
         {
             None,
             Left,
@@ -416,12 +416,12 @@ namespace Zensator.DreamRunning
             // seconds. Vector2.Lerp clamps t, so later frames hold the target.
             _curveLerpTime += DeltaTime / 20f;
             
-            Vector2 curvBend = Vector2.Lerp(
+            Vector2 curveBend = Vector2.Lerp(
                 new Vector2(_currentCurveHorizontal, _currentCurveVertical),
                 new Vector2(_nextCurveHorizontal, _nextCurveVertical), _curveLerpTime);
             
-            CurvedWorldController.Instance.bendHorizontalSize = curvBend.x;
-            CurvedWorldController.Instance.bendVerticalSize = curvBend.y;
+            CurvedWorldController.Instance.bendHorizontalSize = curveBend.x;
+            CurvedWorldController.Instance.bendVerticalSize = curveBend.y;
 
             StageInfo.RemainTime -= DeltaTime;
             // The run advances by the background speed, so a push-back (negative speed) takes it back.
@@ -502,7 +502,7 @@ namespace Zensator.DreamRunning
         /// A wrong answer counts toward the total only. Speed drops by 1 but never below the
         /// starting speed of 7.
         /// </summary>
-        public void WorngQuiz()
+        public void WrongQuiz()
         {
             if (false == _mainActor.IsInvincibility)
             {
@@ -514,7 +514,7 @@ namespace Zensator.DreamRunning
             var answerMarkObject = Window.ScoreInfo.AnswerMark;
             answerMarkObject.transform.Find("Wrong").gameObject.SetActive(true);
 
-            var anim = DOTween.Sequence().SetId("WorngQuiz");
+            var anim = DOTween.Sequence().SetId("WrongQuiz");
             anim.SetAutoKill(false);
             anim.Append(answerMarkObject.transform.DOScale(4f, 0.4f * 2f).SetEase(Ease.OutElastic));
             anim.AppendInterval(0.2f);
@@ -761,11 +761,11 @@ namespace Zensator.DreamRunning
 
         /// <summary>
         /// Moves each coin to a random lane, never jumping straight from Left to Right or back.
-        /// Lane values 1-3 follow eLanePostion and index adjustment at random - 1.
+        /// Lane values 1-3 follow eLanePosition and index adjustment at random - 1.
         /// </summary>
-        public void SuffleItemObjects()
+        public void ShuffleItemObjects()
         {
-            var prev = eLanePostion.None;
+            var prev = eLanePosition.None;
             var adjustment = new[] { 2.000001f, 0f, -2f };
             int random = 0;
 
@@ -782,23 +782,23 @@ namespace Zensator.DreamRunning
 
                 switch (prev)
                 {
-                    case eLanePostion.None:
+                    case eLanePosition.None:
                         // The int overload of Random.Range excludes the max, so (1, 4) yields 1 to
                         // 3, and (1, 3) after Left yields only Left or Center.
                         random = Random.Range(1, 4);
                         break;
-                    case eLanePostion.Left:
+                    case eLanePosition.Left:
                         random = Random.Range(1, 3);
                         break;
-                    case eLanePostion.Center:
+                    case eLanePosition.Center:
                         random = Random.Range(1, 4);
                         break;
-                    case eLanePostion.Right:
+                    case eLanePosition.Right:
                         random = Random.Range(2, 4);
                         break;
                 }
 
-                prev = (eLanePostion)random;
+                prev = (eLanePosition)random;
                 pos.x = adjustment[random - 1];
                 coin.transform.localPosition = pos;
             }
@@ -821,7 +821,7 @@ namespace Zensator.DreamRunning
 
             var bf = new BinaryFormatter();
 
-            var drTrapInfp = new List<DrTrapObjectData>();
+            var drTrapInfos = new List<DrTrapObjectData>();
             var trapRoot = EditBackground.TrapRoot;
 
             for (int i = trapRoot.childCount - 1; 0 <= i; i--)
@@ -833,7 +833,7 @@ namespace Zensator.DreamRunning
                     continue;
                 }
 
-                drTrapInfp.Add(new DrTrapObjectData
+                drTrapInfos.Add(new DrTrapObjectData
                 {
                     PrefabType = trap.PrefabType,
                     SpawnLocatoin = new[]
@@ -843,7 +843,7 @@ namespace Zensator.DreamRunning
                 DestroyImmediate(child.gameObject);
             }
 
-            bf.Serialize(file, drTrapInfp);
+            bf.Serialize(file, drTrapInfos);
             file.Close();
 
             Debug.Log($"DrScene_MainGame::SaveTrapObjects - {stageName} Succeeded");

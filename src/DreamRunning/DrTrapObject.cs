@@ -63,9 +63,9 @@ namespace Zensator.DreamRunning
                     {
                         DrEffectBase effect = DrEffectManager.Instance.Add<DrEffectBase>(DrEffectManager.Instance.Prefabs.TrapHitEffect, transform.position);
                         effect.transform.SetParent(Scene_MainGame.Background.transform);
-                        var effectOffet = new Vector3(-0.5f, 0, 0);
+                        var effectOffset = new Vector3(-0.5f, 0, 0);
                         // Hit effect is parented to the background so it scrolls with the track.
-                        effect.transform.position = collision.contacts[0].point + effectOffet;
+                        effect.transform.position = collision.contacts[0].point + effectOffset;
                         effect.Play();
 
                         // An invincible runner knocks the trap away with a random sideways spin

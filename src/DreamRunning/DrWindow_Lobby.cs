@@ -10,7 +10,7 @@ using UnityEngine.EventSystems;
 namespace Zensator.DreamRunning
 {
     /// <summary>
-    /// 로비 및 Login, Singup popup의 control을 담당한다.
+    /// 로비 및 Login, SignUp popup의 control을 담당한다.
     /// </summary>
     public class DrWindow_Lobby : DrWindowBase
     {

@@ -72,7 +72,7 @@ namespace Zensator.DreamRunning
             public float TrackingDelay;
 
             private float _maxGaugeScore;
-            private float[] _starGoalSocres;
+            private float[] _starGoalScores;
 
             private DrNetData_StageInfo _stageinfo;
 
@@ -85,7 +85,7 @@ namespace Zensator.DreamRunning
 
                 // Star thresholds are fixed fractions of 10000: 2000, 4000 and 7000.
                 _maxGaugeScore = 10000;
-                _starGoalSocres = new[] { _maxGaugeScore * 0.2f, _maxGaugeScore * 0.4f, _maxGaugeScore * 0.7f };
+                _starGoalScores = new[] { _maxGaugeScore * 0.2f, _maxGaugeScore * 0.4f, _maxGaugeScore * 0.7f };
                 _stageinfo = DrNetDataCenter.GetCurrentStageInfo();
             }
 
