@@ -90,11 +90,11 @@ namespace Zensator
             }
             // Every scene except StartScene is hidden; when StartScene is null, all of them are
             // hidden.
-            foreach (var scene2 in _scenes.Values)
+            foreach (var scene in _scenes.Values)
             {
-                if (StartScene != scene2)
+                if (StartScene != scene)
                 {
-                    scene2.gameObject.SetActive(false);
+                    scene.gameObject.SetActive(false);
                 }
             }
         }

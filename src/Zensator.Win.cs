@@ -89,15 +89,15 @@ namespace Zensator
         /// </summary>
         public virtual long ButtonLock(float wait_time, Action error_action = null)
         {
-            long num = JUtil.CreateUniqueId();
+            long coroutine_id = JUtil.CreateUniqueId();
             var coroutine = StartCoroutine(OverlapButtonCoroutine(new OverlapInfo
             {
                 _wait_time = wait_time,
                 _error_action = error_action,
-                _coroutine_id = num
+                _coroutine_id = coroutine_id
             }));
-            _overlap_coroutine.Add(num, coroutine);
-            return num;
+            _overlap_coroutine.Add(coroutine_id, coroutine);
+            return coroutine_id;
         }
 
         public virtual bool ButtonUnlock(long coroutine_id, bool enable_button = true)
@@ -201,12 +201,12 @@ namespace Zensator
             {
                 if (!(button.transform.parent == null))
                 {
-                    GameObject gameObject = button.transform.parent.gameObject;
-                    if (!_button_groups.ContainsKey(gameObject.name))
+                    GameObject parent = button.transform.parent.gameObject;
+                    if (!_button_groups.ContainsKey(parent.name))
                     {
-                        _button_groups.Add(gameObject.name, new List<Button>());
+                        _button_groups.Add(parent.name, new List<Button>());
                     }
-                    _button_groups[gameObject.name].Add(button);
+                    _button_groups[parent.name].Add(button);
                 }
             }
         }
@@ -233,32 +233,32 @@ namespace Zensator
 
         public static T AddListItem<T>(GameObject prefab, Transform parentTM, bool resetTM = true) where T : JListItem_base
         {
-            var gameObject = Instantiate(
+            var itemObject = Instantiate(
                 prefab,
                 Vector3.zero,
                 Quaternion.identity,
                 null);
-            var component = gameObject.GetComponent<T>();
+            var item = itemObject.GetComponent<T>();
             
             // SetParent keeps world position and scale, which leaves the local values offset from
             // parentTM. resetTM sets them back to zero and one.
-            gameObject.transform.SetParent(parentTM);
+            itemObject.transform.SetParent(parentTM);
             if (resetTM)
             {
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                itemObject.transform.localPosition = Vector3.zero;
+                itemObject.transform.localScale = new Vector3(1f, 1f, 1f);
             }
-            return component;
+            return item;
         }
 
         public static IEnumerable<T> GetListItems<T>(Transform parentTM) where T : JListItem_base
         {
             for (var i = 0; i < parentTM.childCount; i++)
             {
-                var component = parentTM.GetChild(i).GetComponent<T>();
-                if (component != null)
+                var item = parentTM.GetChild(i).GetComponent<T>();
+                if (item != null)
                 {
-                    yield return component;
+                    yield return item;
                 }
             }
             yield break;
@@ -270,10 +270,10 @@ namespace Zensator
             // stay the same throughout the loop.
             for (var i = parentTM.childCount - 1; i >= 0; i--)
             {
-                var component = parentTM.GetChild(i).GetComponent<T>();
-                if (!(component == null) && pred(component))
+                var item = parentTM.GetChild(i).GetComponent<T>();
+                if (!(item == null) && pred(item))
                 {
-                    Destroy(component.gameObject);
+                    Destroy(item.gameObject);
                 }
             }
         }

@@ -61,16 +61,16 @@ namespace Zensator.DreamRunning
             if (null == parent)
                 parent = this.transform;
 
-            if (_effectPools.TryGetValue(prefab.name, out var array))
+            if (_effectPools.TryGetValue(prefab.name, out var pool))
             {
-                if (0 < array.Count)
+                if (0 < pool.Count)
                 {
                     // The cast throws if the pooled instance is a different DrEffectBase type from
                     // T.
-                    effect = (T)array[0];
+                    effect = (T)pool[0];
                     effect.transform.SetParent(parent);
                     effect.gameObject.SetActive(true);
-                    array.RemoveAt(0);
+                    pool.RemoveAt(0);
                 }
                 else
                 {
@@ -82,13 +82,13 @@ namespace Zensator.DreamRunning
             }
             else
             {
-                array = new List<DrEffectBase>();
+                pool = new List<DrEffectBase>();
 
                 effect = UnityEngine.Object.Instantiate(prefab, parent).GetComponentInChildren<T>();
                 effect.name = prefab.name;
 
                 // The pool is created empty; instances enter it only through Remove.
-                _effectPools.Add(prefab.name, array);
+                _effectPools.Add(prefab.name, pool);
             }
 
             if (false == _activeEffects.TryGetValue(prefab.name, out var activeEffectList))
@@ -107,14 +107,14 @@ namespace Zensator.DreamRunning
         {
             T effect = default(T);
 
-            if (_effectPools.TryGetValue(prefab.name, out var array))
+            if (_effectPools.TryGetValue(prefab.name, out var pool))
             {
-                if (0 < array.Count)
+                if (0 < pool.Count)
                 {
-                    effect = (T)array[0];
+                    effect = (T)pool[0];
                     effect.transform.position = position;
                     effect.gameObject.SetActive(true);
-                    array.RemoveAt(0);
+                    pool.RemoveAt(0);
                 }
                 else
                 {
@@ -126,14 +126,14 @@ namespace Zensator.DreamRunning
             }
             else
             {
-                array = new List<DrEffectBase>();
+                pool = new List<DrEffectBase>();
 
                 var go = UnityEngine.Object.Instantiate(prefab);
                 go.transform.position = position;
                 effect = go.GetComponentInChildren<T>();
                 effect.name = prefab.name;
 
-                _effectPools.Add(prefab.name, array);
+                _effectPools.Add(prefab.name, pool);
             }
 
             if (false == _activeEffects.TryGetValue(prefab.name, out var activeEffectList))
@@ -151,10 +151,10 @@ namespace Zensator.DreamRunning
         /// </summary>
         public bool Remove<T>(T effect) where T : DrEffectBase
         {
-            if (_effectPools.TryGetValue(effect.name, out var array))
+            if (_effectPools.TryGetValue(effect.name, out var pool))
             {
                 effect.gameObject.SetActive(false);
-                array.Add(effect);
+                pool.Add(effect);
                 if (_activeEffects.TryGetValue(effect.name, out var activeEffectList))
                     activeEffectList.Remove(effect);
                 // Moves the effect back under the manager only if the effect asks for it, so

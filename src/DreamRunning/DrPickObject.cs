@@ -58,9 +58,9 @@ namespace Zensator.DreamRunning
         {
             if (!MeshRenderer.enabled)
                 return;
-            DrMainActor drCollider = other.gameObject.GetComponent<DrMainActor>();
+            DrMainActor mainActor = other.gameObject.GetComponent<DrMainActor>();
 
-            if (null != drCollider)
+            if (null != mainActor)
             {
                 JSoundManager.Instance.PlayEffectSync("Coin");
                 DrRoot.Instance.Scene_MainGame.StageInfo.BonusScore += BonusScore;

@@ -71,10 +71,10 @@ namespace Zensator.DreamRunning
             var datas = DrDataInfoManager.QuizDatas;
 
             // Data keys are MainStage plus 3; above 6 the sets for keys 6 and 5 are merged.
-            var val = (int)DrNetDataCenter.MainStage + 3;
-            if (val <= 6)
+            var stageKey = (int)DrNetDataCenter.MainStage + 3;
+            if (stageKey <= 6)
             {
-                if (!datas.TryGetValue(val, out quizzes))
+                if (!datas.TryGetValue(stageKey, out quizzes))
                 {
                     JLogger.WriteError(string.Format("{0} is not valid !", DrNetDataCenter.Grade));
                     return;
@@ -125,8 +125,8 @@ namespace Zensator.DreamRunning
 
             // Candy fly-in target is taken from the UI once here, so the UI must already exist
             // when Init runs.
-            var UITransform = Scene_MainGame.Window.PostWindow.transform.Find("ItemGroup/CandyIcon");
-            goalPositionToCandyUI = UITransform.transform.position;
+            var candyIcon = Scene_MainGame.Window.PostWindow.transform.Find("ItemGroup/CandyIcon");
+            goalPositionToCandyUI = candyIcon.position;
         }
 
         public void Make()
@@ -208,8 +208,8 @@ namespace Zensator.DreamRunning
                 {
                     // 이미지 이펙트
                     GameObject candyImage = Scene_MainGame.Window.ItemInfo.CandyImage;
-                    GameObject UIObject = Object.Instantiate(candyImage, candyImage.transform.parent);
-                    UIObject.SetActive(true);
+                    GameObject candyObject = Object.Instantiate(candyImage, candyImage.transform.parent);
+                    candyObject.SetActive(true);
 
                     RectTransform canvasRectTransform = Scene_MainGame.Window.PostWindow.GetComponent<RectTransform>();
 
@@ -226,7 +226,7 @@ namespace Zensator.DreamRunning
                     var positionToCandyUI = new Vector2(screenPositionToCandyUI.x * canvasRectTransform.sizeDelta.x - canvasRectTransform.sizeDelta.x * 0.5f,
                         screenPositionToCandyUI.y * canvasRectTransform.sizeDelta.y - canvasRectTransform.sizeDelta.y * 0.5f);
 
-                    RectTransform rectTransform = UIObject.GetComponent<RectTransform>();
+                    RectTransform rectTransform = candyObject.GetComponent<RectTransform>();
                     rectTransform.localScale = new Vector2(1.4f, 1.4f);
                     rectTransform.anchoredPosition = positionToCandyUI;
 
@@ -241,7 +241,7 @@ namespace Zensator.DreamRunning
                         {
                             Scene_MainGame.StageInfo.CandyItemCount = Mathf.Clamp(Scene_MainGame.StageInfo.CandyItemCount + 1, 0, Scene_MainGame.StageInfo.MaxItemCount);
                             JEventHandler.ExecuteEvent("OnChangeItemCount");
-                            GameObject.Destroy(UIObject);
+                            GameObject.Destroy(candyObject);
                         };
                      }
                 }

@@ -51,8 +51,8 @@ namespace Zensator.DreamRunning
         /// <param name="collision"></param>
         public void OnCollisionEnter(Collision collision)
         {
-            DrMainActor drCollider = collision.gameObject.GetComponent<DrMainActor>();
-            if (null == drCollider)
+            DrMainActor mainActor = collision.gameObject.GetComponent<DrMainActor>();
+            if (null == mainActor)
                 return;
 
             switch (PrefabType)
@@ -70,7 +70,7 @@ namespace Zensator.DreamRunning
 
                         // An invincible runner knocks the trap away with a random sideways spin
                         // instead of taking damage.
-                        if (drCollider.IsInvincibility)
+                        if (mainActor.IsInvincibility)
                         {
                             Vector3 forceVector = collision.contacts[0].normal;
                             forceVector.y = 0.5f;
@@ -90,8 +90,8 @@ namespace Zensator.DreamRunning
  
         public void OnTriggerEnter(Collider other)
         {
-            DrMainActor drCollider = other.gameObject.GetComponent<DrMainActor>();
-            if (null == drCollider)
+            DrMainActor mainActor = other.gameObject.GetComponent<DrMainActor>();
+            if (null == mainActor)
                 return;
 
             DrScene_MainGame  Scene_MainGame = DrRoot.Instance.Scene_MainGame;
