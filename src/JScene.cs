@@ -10,11 +10,11 @@ namespace Zensator
         {
             get
             {
-                return base.gameObject.name;
+                return gameObject.name;
             }
             set
             {
-                base.gameObject.name = value;
+                gameObject.name = value;
             }
         }
 
@@ -37,7 +37,7 @@ namespace Zensator
         public void AddGroupGameObject(string groupName)
         {
             var gameObject = new GameObject(groupName);
-            gameObject.transform.parent = base.transform;
+            gameObject.transform.parent = transform;
             _groupGameObjects[groupName] = gameObject;
         }
 

@@ -121,8 +121,7 @@ namespace Zensator
             if (null == scene)
             {
                 JLogger.WriteError("NULL scene");
-                var result = false;
-                return result;
+                return false;
             }
             // Asking for the current scene only makes sure it is visible, and reports no change.
             if (ActiveScene == scene)

@@ -123,11 +123,7 @@ namespace Zensator
             DisableButton();
             yield return new WaitForSeconds(overlap_info._wait_time);
             EnableButton();
-            Action error_action = overlap_info._error_action;
-            if (error_action != null)
-            {
-                error_action();
-            }
+            overlap_info._error_action?.Invoke();
             // Reaching here means the lock timed out. Dropping the id leaves nothing for a later
             // ButtonUnlock to stop.
             _overlap_coroutine.Remove(overlap_info._coroutine_id);
@@ -218,11 +214,7 @@ namespace Zensator
         {
             if (UsingFocusWindow)
             {
-                var onFocusWindow = OnFocusWindow;
-                if (onFocusWindow != null)
-                {
-                    onFocusWindow(this);
-                }
+                OnFocusWindow?.Invoke(this);
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FlexFramework.Excel;
-using System.IO;
 using Zensator;
 using UnityEngine;
 
@@ -23,7 +22,6 @@ namespace Zensator.DreamRunning
         }
         public static void LoadAll(TextAsset jsonText)
         {
-            string filename = Path.Combine(Application.dataPath, "Resources/00. DataInfo/QuizTable.txt");
             if (_instance == null)
             {
                 _instance = new DrDataInfoManager();

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Zensator.DreamRunning
@@ -111,13 +110,13 @@ namespace Zensator.DreamRunning
             #region Animator initializing | 에니메이터 초기화
             this._animators = GetComponentsInChildren<Animator>();
             // An empty animator array is stored as null so that the loops below skip it.
-            if (0 == this._animators.Count<Animator>())
+            if (0 == this._animators.Length)
             {
                 this._animators = null;
             }
             if (null != this._animators)
             {
-                _origin_anim_speeds = _animators.Select<Animator, float>(a => a.speed).ToArray<float>();
+                _origin_anim_speeds = _animators.Select(a => a.speed).ToArray();
             }
             #endregion
             _trailRenderers = GetComponentsInChildren<TrailRenderer>();
@@ -144,7 +143,7 @@ namespace Zensator.DreamRunning
         {
             // Stops a pending destroy routine when the object is deactivated, including by Remove,
             // so it never runs twice.
-            base.StopAllCoroutines();
+            StopAllCoroutines();
             if (null != _destroy_coroutine)
                 _destroy_coroutine = null;
         }

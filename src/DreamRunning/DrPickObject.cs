@@ -73,7 +73,7 @@ namespace Zensator.DreamRunning
         public void OnChangeTimeScale(float timeScale)
         {
             // Pauses the pickup animation when game time scale is zero.
-            Animation.enabled = timeScale > 0 ? true : false;
+            Animation.enabled = timeScale > 0;
         }
     }
 }

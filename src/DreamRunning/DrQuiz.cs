@@ -215,9 +215,9 @@ namespace Zensator.DreamRunning
 
                     // Uses the parent canvas size when there is one, so the viewport-to-anchor
                     // conversion covers the full canvas.
-                    if (null != canvasRectTransform.transform.parent)
+                    if (null != canvasRectTransform.parent)
                     {
-                        canvasRectTransform = canvasRectTransform.transform.parent.transform as RectTransform;
+                        canvasRectTransform = canvasRectTransform.parent as RectTransform;
                     }
 
                     Vector2 screenPositionToCandyUI = Camera.main.WorldToViewportPoint(worldPosition);

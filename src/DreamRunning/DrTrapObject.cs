@@ -74,8 +74,7 @@ namespace Zensator.DreamRunning
                         {
                             Vector3 forceVector = collision.contacts[0].normal;
                             forceVector.y = 0.5f;
-                            float rand = UnityEngine.Random.Range(-1.0f, 1.0f);
-                            forceVector.z = rand;
+                            forceVector.z = UnityEngine.Random.Range(-1.0f, 1.0f);
 
                             Vector3 force = forceVector * 30.0f;
                             _rigidbody.useGravity = true;
@@ -93,8 +92,6 @@ namespace Zensator.DreamRunning
             DrMainActor mainActor = other.gameObject.GetComponent<DrMainActor>();
             if (null == mainActor)
                 return;
-
-            DrScene_MainGame  Scene_MainGame = DrRoot.Instance.Scene_MainGame;
 
             switch (PrefabType)
             {

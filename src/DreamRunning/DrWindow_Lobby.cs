@@ -151,7 +151,7 @@ namespace Zensator.DreamRunning
                 // Simulating a click as well as selecting it makes the field start editing, so the
                 // caret appears at once.
                 inputField.OnPointerClick(new PointerEventData(eventSystem));
-                eventSystem.SetSelectedGameObject(inputField.gameObject, new UnityEngine.EventSystems.BaseEventData(eventSystem));
+                eventSystem.SetSelectedGameObject(inputField.gameObject, new BaseEventData(eventSystem));
             }
         }
 
@@ -469,14 +469,14 @@ namespace Zensator.DreamRunning
         /// </summary>
         public void OnClickMyInfo()
         {
-            Popup_ServiceLaterNotice.gameObject.SetActive(true);
+            Popup_ServiceLaterNotice.SetActive(true);
         }
         /// <summary>
         /// 서비스 준비중 안내 팝업 열기.
         /// </summary>
         public void OnClickRankInfo()
         {
-            Popup_ServiceLaterNotice.gameObject.SetActive(true);
+            Popup_ServiceLaterNotice.SetActive(true);
         }
 
         /// <summary>
@@ -525,7 +525,7 @@ namespace Zensator.DreamRunning
         /// </summary>
         public void OnClick_CloseNotice()
         {
-        Popup_ServiceLaterNotice.gameObject.SetActive(false);
+        Popup_ServiceLaterNotice.SetActive(false);
         }
 
 

@@ -259,11 +259,9 @@ namespace Zensator.DreamRunning
                 MainGame.StageInfo.Score, DrScene_MainGame.DeltaTime);
 
             // Distance and speed are truncated to whole numbers before display.
-            var distanceStr = ((int)MainGame.StageInfo.CurrentMoveDistance).ToString() + " m";
-            CurrentMoveDistanceText.text = distanceStr;
+            CurrentMoveDistanceText.text = ((int)MainGame.StageInfo.CurrentMoveDistance).ToString() + " m";
 
-            var moveSpeedStr = ((int)MainGame.BGMoveSpeed).ToString() + " m/s";
-            CurrentMoveSpeed.text = moveSpeedStr;
+            CurrentMoveSpeed.text = ((int)MainGame.BGMoveSpeed).ToString() + " m/s";
         }
 
 
