@@ -142,13 +142,13 @@ namespace Zensator.DreamRunning
                 {
                     _delay = 0;
                     _isDamage = false;
-                    // Speed is set to a fixed 7 after damage, not restored to the speed before the
-                    // hit.
-                    DrRoot.Instance.Scene_MainGame.BGMoveSpeed = 7;
+                    // Speed is set to the starting speed after damage, not restored to the speed
+                    // before the hit.
+                    DrRoot.Instance.Scene_MainGame.BGMoveSpeed = DrScene_MainGame.InitBackgroundMoveSpeed;
                 }
                 else
                 {
-                    DrRoot.Instance.Scene_MainGame.BGMoveSpeed = -7;
+                    DrRoot.Instance.Scene_MainGame.BGMoveSpeed = -DrScene_MainGame.InitBackgroundMoveSpeed;
 
                 }
             }

@@ -97,8 +97,8 @@ namespace Zensator.DreamRunning
             {
                 case ePrefabType.Trap04: 
                     {
-                        // Trap04 slows the background by 1 per hit but never below 7.
-                        Scene_MainGame.BGMoveSpeed = Mathf.Max(Scene_MainGame.BGMoveSpeed - 1.0f, 7.0f);
+                        // Trap04 slows the background by 1 per hit but never below the starting speed.
+                        Scene_MainGame.BGMoveSpeed = Mathf.Max(Scene_MainGame.BGMoveSpeed - 1.0f, DrScene_MainGame.InitBackgroundMoveSpeed);
                     }; 
                     break;
             }

@@ -362,8 +362,7 @@ namespace Zensator.DreamRunning
         public void OnClickCloseRankInfo()
         {
             JEventHandler.ExecuteEvent("OnClickButton", "RankInfo", eButtonType.Normal);
-            // Depends on the rank info popup being at index 7 of Setting.Popups.
-            Setting.Popups[7].SetActive(false);
+            Setting.Popups[(int)ePopupType.RankInfo].SetActive(false);
         }
 
         /// <summary>
