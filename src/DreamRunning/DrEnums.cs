@@ -65,7 +65,3 @@ namespace Zensator.DreamRunning
         Max
     }
 }
-
-namespace DreamRunning
-{
-}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DreamRunning;
 
 namespace Zensator.DreamRunning
 {
